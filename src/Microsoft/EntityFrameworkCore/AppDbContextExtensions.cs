@@ -1,0 +1,248 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.ChangeTracking;
+using Rapid.Objects.Po;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Threading.Tasks;
+
+namespace Microsoft.EntityFrameworkCore
+{
+    /// <summary>
+    /// Partial-update helpers. PreUpdate attaches and marks an entity, Select, Ignore and
+    /// IgnoreNull decide which columns are written, and Excute or ExcuteAsync saves.
+    /// </summary>
+    public static class AppDbContextExtensions
+    {
+        /// <summary>
+        /// By Entity type (Entity)
+        /// </summary>
+        public static EntityEntry<TEntity> PreUpdate<TEntity>(this DbContext context, TEntity entity) where TEntity : Entity
+        {
+            // Attaching and then setting Modified flags every mapped column for update without a
+            // prior query. The key flag is cleared below.
+            var entityEntry = context.Attach<TEntity>(entity);
+            entityEntry.State = EntityState.Modified;
+
+            // The key is the first property whose name contains "id" in any case and that carries
+            // KeyAttribute.
+            var entityId = entity.GetType().GetProperties()
+                .FirstOrDefault(item =>
+                    item.Name.ToLower().Contains(("id")) &&
+                    item.GetCustomAttributes().Any(m => m is System.ComponentModel.DataAnnotations.KeyAttribute));
+
+            entityEntry.Property(entityId.Name).IsModified = false;
+            return entityEntry;
+        }
+        /// <summary>
+        /// By Property selector
+        /// </summary>
+        public static EntityEntry<TEntity> Select<TEntity, TResult>(this EntityEntry<TEntity> entityEntry, Expression<Func<TEntity, TResult>> selector)
+            where TEntity : Rapid.Objects.Po.Entity
+        {
+            try
+            {
+                var properties = entityEntry.Entity.GetType().GetProperties();
+
+                // The selector is run against the entity. An anonymous object such as m => new {
+                // m.Name, m.Price } yields its property names. A single value such as m => m.Price
+                // takes its name from the expression body.
+                var propName = selector.Compile().Invoke(entityEntry.Entity);
+
+                IEnumerable<string> propNames = null;
+                if (propName.GetType().IsClass)
+                {
+                    propNames = propName.GetType().GetProperties().Select(m => m.Name);
+                }
+                else
+                {
+                    // The name is read from a direct member access only, such as m => m.Price.
+                    var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
+                    propNames = new List<string>() { _name };
+                }
+                foreach (string name in propNames)
+                {
+                    // This only adds columns to the update. Columns already flagged stay flagged.
+                    entityEntry.Property(name).IsModified = true;
+                }
+
+
+                return entityEntry;
+
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Property Ignored will not consider in updating
+        /// </summary>
+        public static EntityEntry<TEntity> Ignore<TEntity, TResult>(this EntityEntry<TEntity> entityEntry, Expression<Func<TEntity, TResult>> selector)
+            where TEntity : Rapid.Objects.Po.Entity
+        {
+            try
+            {
+                var properties = entityEntry.Entity.GetType().GetProperties();
+
+                var propName = selector.Compile().Invoke(entityEntry.Entity);
+
+                IEnumerable<string> propNames = null;
+                if (propName.GetType().IsClass)
+                {
+                    propNames = propName.GetType().GetProperties().Select(m => m.Name);
+                }
+                else
+                {
+                    var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
+                    propNames = new List<string>() { _name };
+                }
+                // Every public property is reset. Those named by the selector end up modified and
+                // all others unmodified.
+                foreach (PropertyInfo prop in properties)
+                {
+                    entityEntry.Property(prop.Name).IsModified = propNames.Contains(prop.Name);
+                }
+
+
+                return entityEntry;
+
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// null will not update (Property that is null - will ignore update)
+        /// </summary>
+        public static EntityEntry<TEntity> IgnoreNull<TEntity, TResult>(this EntityEntry<TEntity> entityEntry, Expression<Func<TEntity, TResult>> selector)
+            where TEntity : Rapid.Objects.Po.Entity
+        {
+            try
+            {
+                var properties = entityEntry.Entity.GetType().GetProperties();
+
+                IEnumerable<string> propNames = null;
+                var propName = selector.Compile().Invoke(entityEntry.Entity);
+
+                if (propName.GetType().IsClass)
+                {
+                    propNames = propName.GetType().GetProperties().Select(m => m.Name);
+                }
+                else
+                {
+                    var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
+                    propNames = new List<string>() { _name };
+                }
+
+
+                // Key properties are skipped. Other properties are written when non-null or named
+                // by the selector, so naming a property forces even a null value to be written.
+                foreach (PropertyInfo prop in properties)
+                {
+                    //ignore key property
+                    if (!prop.CustomAttributes.Any(m => m.AttributeType.Name == "KeyAttribute"))
+                    {
+                        //flag the property to ignore update
+                        if (prop.GetValue(entityEntry.Entity) == null && !propNames.Contains(prop.Name))
+                        {
+                            entityEntry.Property(prop.Name).IsModified = false;
+                        }
+                        else
+                        {
+                            entityEntry.Property(prop.Name).IsModified = true;
+                        }
+
+                    }
+                }
+
+
+                return entityEntry;
+
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// null will not update (Property that is null - will ignore update)
+        /// </summary>
+        public static EntityEntry<TEntity> IgnoreNull<TEntity>(this EntityEntry<TEntity> entityEntry) where TEntity : Rapid.Objects.Po.Entity
+        {
+            try
+            {
+                var properties = entityEntry.Entity.GetType().GetProperties();
+
+                foreach (PropertyInfo prop in properties)
+                {
+                    //ignore key property
+                    if (!prop.CustomAttributes.Any(m => m.AttributeType.Name == "KeyAttribute"))
+                    {
+                        // References to other entity types are flagged as modified and skip the
+                        // null check.
+                        if (prop.PropertyType.IsClass)
+                        {
+                            if (typeof(IEntity).IsAssignableFrom(prop.PropertyType) ||
+                                typeof(IAuditedEntity).IsAssignableFrom(prop.PropertyType))
+                            {
+                                entityEntry.Reference(prop.Name).IsModified = true;
+                                continue;
+                            }
+                        }
+
+
+                        // Any generic property type is handled as a navigation collection.
+                        if (prop.PropertyType.IsGenericType)
+                        {
+                            entityEntry.Collection(prop.Name).IsModified = true;
+                        }
+                        //flag the property to ignore update
+                        else if (prop.GetValue(entityEntry.Entity) == null)
+                        {
+                            // A null value, including a null nullable scalar, leaves the stored
+                            // column unchanged.
+                            entityEntry.Property(prop.Name).IsModified = false;
+                        }
+                        else
+                        {
+                            entityEntry.Property(prop.Name).IsModified = true;
+                        }
+                    }
+                }
+
+
+                return entityEntry;
+
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Apply <see cref="Entity{KeyId}"/> for update 
+        /// </summary>
+        public static int Excute<TEntity>(this EntityEntry<TEntity> entityEntry) where TEntity : Rapid.Objects.Po.Entity
+        {
+            //save the changes
+            return entityEntry.Context.SaveChanges();
+        }
+
+        /// <summary>
+        /// Apply <see cref="Entity{KeyId}"/> for async update 
+        /// </summary>
+        public static async Task<int> ExcuteAsync<TEntity>(this EntityEntry<TEntity> entityEntry) where TEntity : Rapid.Objects.Po.Entity
+        {
+            //save the changes
+            return await entityEntry.Context.SaveChangesAsync();
+        }
+    }
+}
