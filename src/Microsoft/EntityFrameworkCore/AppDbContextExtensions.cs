@@ -52,7 +52,7 @@ namespace Microsoft.EntityFrameworkCore
                 var propName = selector.Compile().Invoke(entityEntry.Entity);
 
                 IEnumerable<string> propNames = null;
-                if (propName.GetType().IsClass)
+                if (!(selector.Body is System.Linq.Expressions.MemberExpression))
                 {
                     propNames = propName.GetType().GetProperties().Select(m => m.Name);
                 }
@@ -62,10 +62,10 @@ namespace Microsoft.EntityFrameworkCore
                     var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
                     propNames = new List<string>() { _name };
                 }
-                foreach (string name in propNames)
+                // Only the selected columns are written. All others, the key among them, are reset.
+                foreach (PropertyInfo prop in properties)
                 {
-                    // This only adds columns to the update. Columns already flagged stay flagged.
-                    entityEntry.Property(name).IsModified = true;
+                    entityEntry.Property(prop.Name).IsModified = propNames.Contains(prop.Name);
                 }
 
 
@@ -91,7 +91,7 @@ namespace Microsoft.EntityFrameworkCore
                 var propName = selector.Compile().Invoke(entityEntry.Entity);
 
                 IEnumerable<string> propNames = null;
-                if (propName.GetType().IsClass)
+                if (!(selector.Body is System.Linq.Expressions.MemberExpression))
                 {
                     propNames = propName.GetType().GetProperties().Select(m => m.Name);
                 }
@@ -100,11 +100,11 @@ namespace Microsoft.EntityFrameworkCore
                     var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
                     propNames = new List<string>() { _name };
                 }
-                // Every public property is reset. Those named by the selector end up modified and
-                // all others unmodified.
+                // Every property but the key and those named by the selector is written.
                 foreach (PropertyInfo prop in properties)
                 {
-                    entityEntry.Property(prop.Name).IsModified = propNames.Contains(prop.Name);
+                    entityEntry.Property(prop.Name).IsModified = !propNames.Contains(prop.Name) &&
+                        !prop.CustomAttributes.Any(m => m.AttributeType.Name == "KeyAttribute");
                 }
 
 
@@ -130,7 +130,7 @@ namespace Microsoft.EntityFrameworkCore
                 IEnumerable<string> propNames = null;
                 var propName = selector.Compile().Invoke(entityEntry.Entity);
 
-                if (propName.GetType().IsClass)
+                if (!(selector.Body is System.Linq.Expressions.MemberExpression))
                 {
                     propNames = propName.GetType().GetProperties().Select(m => m.Name);
                 }
@@ -198,8 +198,8 @@ namespace Microsoft.EntityFrameworkCore
                         }
 
 
-                        // Any generic property type is handled as a navigation collection.
-                        if (prop.PropertyType.IsGenericType)
+                        // A generic property type other than Nullable<T> is a navigation collection.
+                        if (prop.PropertyType.IsGenericType && Nullable.GetUnderlyingType(prop.PropertyType) == null)
                         {
                             entityEntry.Collection(prop.Name).IsModified = true;
                         }

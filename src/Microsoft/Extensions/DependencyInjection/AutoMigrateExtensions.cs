@@ -28,14 +28,15 @@ namespace Microsoft.Extensions.DependencyInjection
             {
                 // This is reached only when the assembly defines migrations. With none, neither
                 // migrating nor seeding happens.
+                var firstMigration = !context.Database.GetAppliedMigrations().Any();
                 if (context.Database.GetPendingMigrations().Any())
                 {
                     await context.Database.MigrateAsync();
                 }
 
                 //if(init migration always invoke) then invoke the init seed
-                //check if no records in  the database and it's the first migration.
-                if (!alwaysInvoke && context.Database.GetMigrations().Count() > 1)
+                //else only when this start migrated a database that had no migration applied.
+                if (!alwaysInvoke && !firstMigration)
                 {
                     //skip seed data as there is a migration alreay applied
                     return services;
@@ -44,8 +45,7 @@ namespace Microsoft.Extensions.DependencyInjection
                 //seed data (client provider)
                 if (initSeedData != null)
                 {
-                    // This is reached only when alwaysInvoke is true or at most one migration is
-                    // defined, so in those cases seeding runs on every startup.
+                    // This is reached only when alwaysInvoke is true or on the first migration.
                     await initSeedData?.Invoke(context);
                 }
             }

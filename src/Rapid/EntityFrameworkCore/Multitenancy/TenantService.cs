@@ -1,3 +1,7 @@
+using System.IO;
+using System.Linq;
+using Microsoft.Extensions.Configuration;
+
 namespace Rapid.EntityFrameworkCore.Multitenancy
 {
     public class TenantService : ITenantService
@@ -31,9 +35,14 @@ namespace Rapid.EntityFrameworkCore.Multitenancy
             }
         }
 
+        /// <summary>
+        /// The "Tenants" array of appsettings.json in the current directory.
+        /// </summary>
         public string[] GetTenants()
         {
-            return new string[] { };
+            return new ConfigurationBuilder().SetBasePath(Directory.GetCurrentDirectory())
+                .AddJsonFile("appsettings.json", true, false).Build()
+                .GetSection("Tenants").GetChildren().Select(m => m.Value).ToArray();
         }
     }
 }
