@@ -47,8 +47,8 @@ namespace Microsoft.EntityFrameworkCore
                 var properties = entityEntry.Entity.GetType().GetProperties();
 
                 // The selector is run against the entity. An anonymous object such as m => new {
-                // m.Name, m.Price } yields its property names. A single value such as m => m.Price
-                // takes its name from the expression body.
+                // m.Name, m.Price } yields its property names. A single member such as m => m.Name
+                // takes its name from the expression body, whatever its type or value.
                 var propName = selector.Compile().Invoke(entityEntry.Entity);
 
                 IEnumerable<string> propNames = null;
