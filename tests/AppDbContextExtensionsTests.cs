@@ -1,11 +1,33 @@
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
 using Example;
 using Microsoft.EntityFrameworkCore;
+using Rapid.Objects.Po;
 using Xunit;
 
 namespace BackEnd.Tests
 {
+    public class Shelf : Entity
+    {
+        [Key]
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public Shelf Parent { get; set; }
+        public List<Shelf> Children { get; set; }
+    }
+
+    public class ShelfContext : DbContext
+    {
+        public DbSet<Shelf> Shelves { get; set; }
+
+        protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
+        {
+            optionsBuilder.UseSqlite("Data Source=shelf.db");
+        }
+    }
+
     /// <summary>
     /// Each test updates row 1 (Pen, 1.5, 0.5) through a new context, without querying it first.
     /// </summary>
@@ -60,6 +82,16 @@ namespace BackEnd.Tests
         {
             Open().PreUpdate(new Product { Id = 1, Price = 4m, Discount = 0.25m }).IgnoreNull().Excute();
             AssertRow("Pen", 4m, 0.25m);
+        }
+
+        [Fact]
+        public void SelectIgnoreAndIgnoreNullPassOverNavigations()
+        {
+            using var context = new ShelfContext();
+            var shelf = new Shelf { Id = 1, Name = "Top" };
+            Assert.True(context.PreUpdate(shelf).Select(m => m.Name).Property(m => m.Name).IsModified);
+            Assert.False(context.PreUpdate(shelf).Ignore(m => m.Name).Property(m => m.Name).IsModified);
+            Assert.True(context.PreUpdate(shelf).IgnoreNull(m => m.Name).Property(m => m.Name).IsModified);
         }
 
         [Fact]

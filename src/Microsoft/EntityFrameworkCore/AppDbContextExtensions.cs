@@ -44,7 +44,8 @@ namespace Microsoft.EntityFrameworkCore
         {
             try
             {
-                var properties = entityEntry.Entity.GetType().GetProperties();
+                var properties = entityEntry.Entity.GetType().GetProperties()
+                    .Where(m => entityEntry.Metadata.FindProperty(m.Name) != null);
 
                 // The selector is run against the entity. An anonymous object such as m => new {
                 // m.Name, m.Price } yields its property names. A single member such as m => m.Name
@@ -86,7 +87,8 @@ namespace Microsoft.EntityFrameworkCore
         {
             try
             {
-                var properties = entityEntry.Entity.GetType().GetProperties();
+                var properties = entityEntry.Entity.GetType().GetProperties()
+                    .Where(m => entityEntry.Metadata.FindProperty(m.Name) != null);
 
                 var propName = selector.Compile().Invoke(entityEntry.Entity);
 
@@ -100,7 +102,8 @@ namespace Microsoft.EntityFrameworkCore
                     var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
                     propNames = new List<string>() { _name };
                 }
-                // Every property but the key and those named by the selector is written.
+                // Every column but the key and those named by the selector is written. Navigations
+                // are passed over.
                 foreach (PropertyInfo prop in properties)
                 {
                     entityEntry.Property(prop.Name).IsModified = !propNames.Contains(prop.Name) &&
@@ -125,7 +128,8 @@ namespace Microsoft.EntityFrameworkCore
         {
             try
             {
-                var properties = entityEntry.Entity.GetType().GetProperties();
+                var properties = entityEntry.Entity.GetType().GetProperties()
+                    .Where(m => entityEntry.Metadata.FindProperty(m.Name) != null);
 
                 IEnumerable<string> propNames = null;
                 var propName = selector.Compile().Invoke(entityEntry.Entity);
@@ -141,8 +145,9 @@ namespace Microsoft.EntityFrameworkCore
                 }
 
 
-                // Key properties are skipped. Other properties are written when non-null or named
-                // by the selector, so naming a property forces even a null value to be written.
+                // Key properties and navigations are skipped. Other columns are written when
+                // non-null or named by the selector, so naming a property forces even a null value
+                // to be written.
                 foreach (PropertyInfo prop in properties)
                 {
                     //ignore key property

@@ -20,8 +20,9 @@ namespace Microsoft.Extensions.DependencyInjection
                 where TDbContext : DbContext
         {
             // TDbContext is resolved from a provider built from the registrations made so far, so
-            // it must be registered before this call.
-            var context = services.BuildServiceProvider().GetService<TDbContext>();
+            // it must be registered before this call. Both are disposed when this call returns.
+            await using var provider = services.BuildServiceProvider();
+            var context = provider.GetService<TDbContext>();
 
             //call pending migration
             if (context.Database.GetMigrations().Any())
