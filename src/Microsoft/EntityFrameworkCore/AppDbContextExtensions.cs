@@ -30,7 +30,7 @@ namespace Microsoft.EntityFrameworkCore
             // KeyAttribute.
             var entityId = entity.GetType().GetProperties()
                 .FirstOrDefault(item =>
-                    item.Name.ToLower().Contains(("id")) &&
+                    item.Name.ToLower().Contains("id") &&
                     item.GetCustomAttributes().Any(m => m is System.ComponentModel.DataAnnotations.KeyAttribute));
 
             entityEntry.Property(entityId.Name).IsModified = false;
@@ -50,18 +50,17 @@ namespace Microsoft.EntityFrameworkCore
                 // The selector is run against the entity. An anonymous object such as m => new {
                 // m.Name, m.Price } yields its property names. A single member such as m => m.Name
                 // takes its name from the expression body, whatever its type or value.
-                var propName = selector.Compile().Invoke(entityEntry.Entity);
+                var selected = selector.Compile().Invoke(entityEntry.Entity);
 
                 IEnumerable<string> propNames = null;
-                if (!(selector.Body is System.Linq.Expressions.MemberExpression))
+                if (!(selector.Body is MemberExpression))
                 {
-                    propNames = propName.GetType().GetProperties().Select(m => m.Name);
+                    propNames = selected.GetType().GetProperties().Select(m => m.Name);
                 }
                 else
                 {
                     // The name is read from a direct member access only, such as m => m.Price.
-                    var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
-                    propNames = new List<string>() { _name };
+                    propNames = new List<string>() { ((MemberExpression)selector.Body).Member.Name };
                 }
                 // Only the selected columns are written. All others, the key among them, are reset.
                 foreach (PropertyInfo prop in properties)
@@ -73,7 +72,7 @@ namespace Microsoft.EntityFrameworkCore
                 return entityEntry;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -90,17 +89,16 @@ namespace Microsoft.EntityFrameworkCore
                 var properties = entityEntry.Entity.GetType().GetProperties()
                     .Where(m => entityEntry.Metadata.FindProperty(m.Name) != null);
 
-                var propName = selector.Compile().Invoke(entityEntry.Entity);
+                var selected = selector.Compile().Invoke(entityEntry.Entity);
 
                 IEnumerable<string> propNames = null;
-                if (!(selector.Body is System.Linq.Expressions.MemberExpression))
+                if (!(selector.Body is MemberExpression))
                 {
-                    propNames = propName.GetType().GetProperties().Select(m => m.Name);
+                    propNames = selected.GetType().GetProperties().Select(m => m.Name);
                 }
                 else
                 {
-                    var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
-                    propNames = new List<string>() { _name };
+                    propNames = new List<string>() { ((MemberExpression)selector.Body).Member.Name };
                 }
                 // Every column but the key and those named by the selector is written. Navigations
                 // are passed over.
@@ -114,7 +112,7 @@ namespace Microsoft.EntityFrameworkCore
                 return entityEntry;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -132,16 +130,15 @@ namespace Microsoft.EntityFrameworkCore
                     .Where(m => entityEntry.Metadata.FindProperty(m.Name) != null);
 
                 IEnumerable<string> propNames = null;
-                var propName = selector.Compile().Invoke(entityEntry.Entity);
+                var selected = selector.Compile().Invoke(entityEntry.Entity);
 
-                if (!(selector.Body is System.Linq.Expressions.MemberExpression))
+                if (!(selector.Body is MemberExpression))
                 {
-                    propNames = propName.GetType().GetProperties().Select(m => m.Name);
+                    propNames = selected.GetType().GetProperties().Select(m => m.Name);
                 }
                 else
                 {
-                    var _name = ((System.Linq.Expressions.MemberExpression)selector.Body).Member.Name;
-                    propNames = new List<string>() { _name };
+                    propNames = new List<string>() { ((MemberExpression)selector.Body).Member.Name };
                 }
 
 
@@ -170,7 +167,7 @@ namespace Microsoft.EntityFrameworkCore
                 return entityEntry;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -226,14 +223,14 @@ namespace Microsoft.EntityFrameworkCore
                 return entityEntry;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
         }
 
         /// <summary>
-        /// Apply <see cref="Entity{KeyId}"/> for update 
+        /// Apply <see cref="Entity"/> for update 
         /// </summary>
         public static int Excute<TEntity>(this EntityEntry<TEntity> entityEntry) where TEntity : Rapid.Objects.Po.Entity
         {
@@ -242,7 +239,7 @@ namespace Microsoft.EntityFrameworkCore
         }
 
         /// <summary>
-        /// Apply <see cref="Entity{KeyId}"/> for async update 
+        /// Apply <see cref="Entity"/> for async update 
         /// </summary>
         public static async Task<int> ExcuteAsync<TEntity>(this EntityEntry<TEntity> entityEntry) where TEntity : Rapid.Objects.Po.Entity
         {
