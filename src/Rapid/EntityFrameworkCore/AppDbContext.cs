@@ -56,7 +56,6 @@ namespace Rapid.EntityFrameworkCore
                 .Where(type => type.GetTypeInfo().IsClass)
                 .Where(type => type.GetTypeInfo().BaseType != null)
                 .Where(type => typeof(Rapid.Objects.Po.IEntity).IsAssignableFrom(type)
-                        || typeof(Rapid.Objects.Po.IEntity).IsAssignableFrom(type)
                         || typeof(Rapid.Objects.Po.IAuditedEntity).IsAssignableFrom(type)
                         || typeof(Rapid.Objects.Po.IFullAuditedEntity).IsAssignableFrom(type)
                         || typeof(Rapid.Objects.Po.IMultiTenant).IsAssignableFrom(type)).ToList();

@@ -47,7 +47,7 @@ namespace Microsoft.Extensions.DependencyInjection
                 if (initSeedData != null)
                 {
                     // This is reached only when alwaysInvoke is true or on the first migration.
-                    await initSeedData?.Invoke(context);
+                    await initSeedData.Invoke(context);
                 }
             }
 
